@@ -5,9 +5,6 @@ using UnityEngine;
   Organizes and manages the game state.
  **********************/
 
-// This game's Stages, or "states".
-public enum EStage { INTRO, PULLBACK, RACING, RESULTS }
-
 public class GameController : MonoBehaviour 
 {
     public static GameController Instance = null; 

@@ -356,6 +356,8 @@ namespace SRF
         
         public void LoadAndInitialise()
         {
+            Initialise();
+            InitialiseKerning();
         }
 
 

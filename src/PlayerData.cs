@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// The player's choices and records; personal bests are kept in PlayerPrefs.
+/// </summary>
+public static class PlayerData
+{
+	public static EVehicle playerVehicle = EVehicle.F1;
+
+	public static float GetPersonalBest(EVehicle vehicle)
+	{
+		return PlayerPrefs.GetFloat("PersonalBest_" + vehicle, 0f);
+	}
+}
