@@ -534,14 +534,15 @@ namespace UnityEngine
 
 		internal static void EndOfFrame()
 		{
-			while (toDestroy.Count > 0)
+			while (toDestroy.Count > 0 || pendingLevel != null)
 			{
-				Object o = toDestroy[0];
-				toDestroy.RemoveAt(0);
-				Destroy(o, true);
-			}
-			if (pendingLevel != null)
-			{
+				Object o = toDestroy.Count > 0 ? toDestroy[0] : null;
+				if (o != null)
+				{
+					toDestroy.RemoveAt(0);
+					Destroy(o, true);
+					continue;
+				}
 				string level = pendingLevel;
 				pendingLevel = null;
 				foreach (GameObject go in scene.ToArray())
