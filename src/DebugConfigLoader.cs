@@ -159,7 +159,7 @@ public class DebugConfigLoader : MonoBehaviour
 	
 	private bool _ConfigFileExists(string configName)
 	{
-		return false;
+		return File.Exists(_GetConfigFilePath(configName));
 	}
 
 	private string _GetConfigFileUrl(string configName)
@@ -193,11 +193,19 @@ public class DebugConfigLoader : MonoBehaviour
 	
 	private void _SaveConfig(Record record)
 	{
+		string filePath = _GetConfigFilePath(record._configName);
+		Directory.CreateDirectory(Path.GetDirectoryName(filePath));
+		File.WriteAllText(filePath, record._configData.ToJson());
 	}
 
 	private bool _LoadConfig(Record record)
 	{
-		bool result = false;
+		record._configData = Extensions.LoadJson(File.ReadAllText(_GetConfigFilePath(record._configName)));
+		bool result = record._configData != null;
+		if (!result)
+		{
+			Debug.LogWarning("[DebugConfigLoader] Invalid json data");
+		}
 		return result;
 	}
 

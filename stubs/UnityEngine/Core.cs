@@ -43,7 +43,7 @@ namespace UnityEngine
 			foreach (GameObject go in Runtime.scene.ToArray())
 				if (go.activeInHierarchy)
 					foreach (Component c in go._components)
-						if (type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled)) return c;
+						if (type.IsInstanceOfType(c) && !c._destroyed) return c;
 			return null;
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -266,12 +266,17 @@ namespace UnityEngine
 		static bool _cloning;
 		const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
+		static readonly Dictionary<string, MethodInfo> _methods = new Dictionary<string, MethodInfo>();
+
 		static MethodInfo Find(Type type, string name, bool withArg)
 		{
-			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			string key = type.FullName + "." + name + (withArg ? "(1)" : "()");
+			MethodInfo found;
+			if (_methods.TryGetValue(key, out found)) return found;
+			for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
 				foreach (MethodInfo m in t.GetMethods(All))
-					if (m.Name == name && m.GetParameters().Length == (withArg ? 1 : 0)) return m;
-			return null;
+					if (m.Name == name && m.GetParameters().Length == (withArg ? 1 : 0)) { found = m; break; }
+			return _methods[key] = found;
 		}
 
 		/// <summary>Calls a message by name, with the argument where the method takes one.</summary>
