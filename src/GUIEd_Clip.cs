@@ -37,7 +37,7 @@ public class GUIEd_Clip : MonoBehaviour
 		Vector4 vrect = new Vector4 (
 			ax*2-1,
 			(0.5f-ay)*2,
-			ax+aw,
+			(ax+aw)*2-1,
 			(0.5f-ay-ah)*2);
 			
 		return (vrect);

@@ -14,9 +14,9 @@ public class Probe : MonoBehaviour
 		calls.Add(sender.name);
 	}
 
-	void OnDestroyed(Component sender)
+	void OnOther(Component sender)
 	{
-		calls.Add("destroyed by " + sender.name);
+		calls.Add("other " + sender.name);
 	}
 }
 
@@ -57,7 +57,7 @@ public abstract class GuiTest : EngineTest
 		built.localisation = (TextAsset)Resources.Load("localisation");
 		built.screenLocalisationMap = (TextAsset)Resources.Load("screenmap");
 		built.onGUIInitialisedSignals.receivers = new[] { new ReceiverItem(probe.gameObject, "OnSignal") };
-		built.onGUIDestroyedSignals.receivers = new[] { new ReceiverItem(probe.gameObject, "OnDestroyed") };
+		built.onGUIDestroyedSignals.receivers = new[] { new ReceiverItem(probe.gameObject, "OnOther") };
 		first = Screen("HUD", root.transform);
 		second = Screen("Results", root.transform);
 		third = Screen("FrontEnd", root.transform);

@@ -43,7 +43,7 @@ public class GuiTests : GuiTest
 		Assert.Same(layout, GUIEd_Layout.Instance);
 		Host.Frame();
 		Assert.True(hud.isActive);
-		Assert.Equal(new[] { "GUI", "destroyed by GUI" }, probe.calls);
+		Assert.Equal(new[] { "GUI", "other GUI" }, probe.calls);
 	}
 
 	[Fact]
