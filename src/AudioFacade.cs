@@ -115,14 +115,6 @@ public class AudioFacade : MonoBehaviour
 		_stopWhenSilent = true;
 	}
 
-	public float musicVolume
-	{
-		get
-		{
-			return _music != null ? _music.volume : 0f;
-		}
-	}
-
 	void Update()
 	{
 		float dt = Time.unscaledDeltaTime;
