@@ -159,4 +159,19 @@ public class FontTests : EngineTest
 		Assert.Same(loaded, font.GetPageFromId(0));
 		Assert.Null(font.GetPageFromId(1));
 	}
+
+	[Fact]
+	public void AFontPackListsItsSets()
+	{
+		FontPack pack = Make<FontPack>("pack", p => p.fontsets = new[] { Set("default", "Test"), null });
+		System.IO.StringWriter output = new System.IO.StringWriter();
+		System.IO.TextWriter console = System.Console.Out;
+		System.Console.SetOut(output);
+
+		pack.DumpFontSets();
+
+		System.Console.SetOut(console);
+		Assert.Contains("[FontPack] fontsets[0]: name=default, font=", output.ToString());
+		Assert.Contains("[FontPack] fontsets[1]=null", output.ToString());
+	}
 }

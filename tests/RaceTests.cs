@@ -19,13 +19,18 @@ public class RaceTests : EngineTest
 	static Vehicle Player { get { return Vehicle.player; } }
 	static HUD Hud { get { return HUD.Instance; } }
 
-	static void Launch()
+	static void PullBack()
 	{
 		Host.SetMouse(512, 400);
 		Host.SetMouseButton(0, true);
 		Host.Frame();
 		Host.SetMouse(512, 100);
 		Host.Frames(20);
+	}
+
+	static void Launch()
+	{
+		PullBack();
 		Host.SetMouseButton(0, false);
 		Host.Frame();
 	}
@@ -58,11 +63,7 @@ public class RaceTests : EngineTest
 	[Fact]
 	public void PullingBackAndReleasingLaunchesTheCar()
 	{
-		Host.SetMouse(512, 400);
-		Host.SetMouseButton(0, true);
-		Host.Frame();
-		Host.SetMouse(512, 100);
-		Host.Frames(20);
+		PullBack();
 
 		Assert.Equal(EStage.PULLBACK, Game.stage);
 		Assert.Equal(ECamType.PULLBACK, VehicleCam.Instance.camType);
