@@ -83,7 +83,6 @@ public class AudioFacade : MonoBehaviour
 		_delay = delay;
 		_dipTime = 0f;
 		_stopWhenSilent = false;
-		Update();
 	}
 
 	/// <summary>

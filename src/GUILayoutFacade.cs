@@ -125,6 +125,7 @@ public class GUILayoutFacade : ILocationHandler
 			if (screen != null && screen.name == current)
 			{
 				next = screen;
+				break;
 			}
 		}
 

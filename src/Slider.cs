@@ -25,7 +25,6 @@ public class Slider : MonoBehaviour
 		_startTime = Time.time;
 		_duration = time;
 		enabled = true;
-		Update();
 	}
 
 	void Update()

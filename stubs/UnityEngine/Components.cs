@@ -44,7 +44,6 @@ namespace UnityEngine
 		public Color color = Color.white;
 		readonly System.Collections.Generic.Dictionary<string, Color> _colors = new System.Collections.Generic.Dictionary<string, Color>();
 		public void SetColor(string propertyName, Color value) { _colors[propertyName] = value; }
-		public Color GetColor(string propertyName) { Color c; return _colors.TryGetValue(propertyName, out c) ? c : Color.clear; }
 	}
 
 	public class Renderer : Component

@@ -29,7 +29,7 @@ namespace UnityEngine
 		public override int GetHashCode() { return _id; }
 		public override string ToString() { return name; }
 
-		public static void Destroy(Object obj, float t = 0f) { Runtime.Destroy(obj, false); }
+		public static void Destroy(Object obj) { Runtime.Destroy(obj, false); }
 		public static void DestroyImmediate(Object obj) { Runtime.Destroy(obj, true); }
 		public static Object Instantiate(Object original) { return Runtime.Instantiate(original); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Runtime.Instantiate(original); }
@@ -57,8 +57,6 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> _components = new List<Component>();
 		internal bool _activeSelf = true, _isAsset, _dontDestroyOnLoad;
-		public int layer;
-		public string tag = "Untagged";
 		public Transform transform { get; private set; }
 
 		public GameObject() : this("New Game Object") { }
@@ -126,7 +124,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return _gameObject; } }
 		public Transform transform { get { return _gameObject.transform; } }
 		public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
-		public string tag { get { return _gameObject.tag; } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
@@ -155,15 +152,8 @@ namespace UnityEngine
 
 	public sealed class Coroutine
 	{
-		internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
+		internal IEnumerator _routine;
 		internal MonoBehaviour _owner;
-		internal bool _done;
-	}
-
-	public class WaitForSeconds
-	{
-		internal float _until;
-		public WaitForSeconds(float seconds) { _until = Time.time + seconds; }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -172,18 +162,14 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time) { Runtime.invokes.Add(new Runtime.Invocation { owner = this, method = methodName, time = Time.time + time }); }
 		public void CancelInvoke() { Runtime.invokes.RemoveAll(i => i.owner == (object)this); }
-		public void CancelInvoke(string methodName) { Runtime.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
-		public bool IsInvoking(string methodName) { return Runtime.invokes.Exists(i => i.owner == (object)this && i.method == methodName); }
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			Coroutine co = new Coroutine { _owner = this };
-			co._stack.Push(routine);
+			Coroutine co = new Coroutine { _owner = this, _routine = routine };
 			Runtime.coroutines.Add(co);
 			Runtime.Step(co);
 			return co;
 		}
-		public void StopAllCoroutines() { Runtime.coroutines.RemoveAll(c => c._owner == (object)this); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -437,8 +423,6 @@ namespace UnityEngine
 		{
 			GameObject copy = new GameObject(source.name);
 			copy._activeSelf = source._activeSelf;
-			copy.layer = source.layer;
-			copy.tag = source.tag;
 			map[source] = copy;
 			map[source.transform] = copy.transform;
 			Transform t = copy.transform;
@@ -484,21 +468,12 @@ namespace UnityEngine
 			return v;
 		}
 
+		/// <summary>Runs a coroutine to its next yield; one that yields a WWW waits until it is done.</summary>
 		internal static void Step(Coroutine co)
 		{
-			while (co._stack.Count > 0)
-			{
-				IEnumerator e = co._stack.Peek();
-				object current = e.Current;
-				if (current is WaitForSeconds && Time.time < ((WaitForSeconds)current)._until) return;
-				if (current is WWW && !((WWW)current).isDone) return;
-				if (current is Coroutine && !((Coroutine)current)._done) return;
-				if (!e.MoveNext()) { co._stack.Pop(); continue; }
-				if (e.Current is IEnumerator) { co._stack.Push((IEnumerator)e.Current); continue; }
-				if (e.Current == null || e.Current is WaitForSeconds || e.Current is WWW || e.Current is Coroutine) return;
-			}
-			co._done = true;
-			coroutines.Remove(co);
+			WWW www = co._routine.Current as WWW;
+			if (www != null && !www.isDone) return;
+			if (!co._routine.MoveNext()) coroutines.Remove(co);
 		}
 
 		internal static void Frame(float dt)
@@ -506,7 +481,6 @@ namespace UnityEngine
 			Time.unscaledDeltaTime = dt;
 			Time.deltaTime = dt * Time.timeScale;
 			Time.time += Time.deltaTime;
-			Time.frameCount++;
 			StartPending();
 			while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
 			{
@@ -570,7 +544,7 @@ namespace UnityEngine
 			foreach (GameObject go in Runtime.scene.ToArray()) if (go.transform.parent == null) Runtime.Destroy(go, true);
 			Runtime.scene.Clear(); Runtime.invokes.Clear(); Runtime.coroutines.Clear(); Runtime.toDestroy.Clear();
 			Runtime.assets.Clear(); Runtime.levels.Clear(); Runtime.pendingLevel = null;
-			Time.time = Time.fixedTime = Time.deltaTime = 0; Time.timeScale = 1; Time.frameCount = 0;
+			Time.time = Time.fixedTime = Time.deltaTime = 0; Time.timeScale = 1;
 			Input.Reset(); GUI.Reset(); Gizmos.Clear(); Random.Reset(); PlayerPrefs.Reload();
 			Camera.current = null;
 		}

@@ -24,7 +24,6 @@ namespace UnityEngine
 		public static float fixedTime { get; internal set; }
 		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1f;
-		public static int frameCount { get; internal set; }
 	}
 
 	public static class Screen
@@ -65,9 +64,7 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return !_buttons[button] && _previousButtons[button]; }
 		public static bool GetKey(KeyCode key) { return _keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return _keys.Contains(key) && !_previousKeys.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return !_keys.Contains(key) && _previousKeys.Contains(key); }
 		public static Touch[] touches { get { return (Touch[])_touches.Clone(); } }
-		public static int touchCount { get { return _touches.Length; } }
 
 		internal static void EndFrame()
 		{
@@ -121,7 +118,6 @@ namespace UnityEngine
 			_pixels = new Color[width * height];
 		}
 		public void SetPixel(int x, int y, Color color) { _pixels[y * width + x] = color; }
-		public Color GetPixel(int x, int y) { return _pixels[y * width + x]; }
 		public void Apply() { }
 	}
 
@@ -283,7 +279,6 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out v) ? float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : defaultValue;
 		}
 		public static void SetFloat(string key, float value) { Values[key] = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture); Save(); }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void Save()
 		{
 			Directory.CreateDirectory(Application.persistentDataPath);
