@@ -331,4 +331,81 @@ public class RaceTests : EngineTest
 		Assert.Equal(nearest, nodeIndex);
 		Assert.Equal(90f, inner.GetAngles(nearest, 0.5f).y, 0);
 	}
+
+	[Fact]
+	public void PickupsDuringABurnoutExtendItUpToItsFullLength()
+	{
+		Launch();
+		Player.numPickupsCollected = Vehicle.PICKUPS_PER_BURNOUT - 1;
+		Player.PickupCollected();
+		float started = Player.lastBurnoutTime;
+
+		Player.PickupCollected();
+		Assert.Equal(started, Player.lastBurnoutTime);
+
+		Host.Frames(30);
+		Player.PickupCollected();
+		Assert.Equal(started + 0.2f, Player.lastBurnoutTime, 4);
+		Assert.Equal(0, Player.numPickupsCollected);
+	}
+
+	static Vehicle Beside(Vehicle vehicle, float ahead)
+	{
+		Vehicle ai = TrackManager.Instance.vehicles.First(v => v.isAI);
+		ai.SetPos(vehicle.nodeIndex, vehicle.normSegProgress, vehicle.track);
+		ai.Move(ahead);
+		return ai;
+	}
+
+	[Fact]
+	public void ABurningCarPushesOthersAside()
+	{
+		Launch();
+		ClearTrack();
+		Host.Frames(30);
+		Vehicle ai = Beside(Player, 0.1f);
+		Player.lastBurnoutTime = Time.time;
+
+		Host.Frame();
+
+		Assert.NotEqual(Player.track, ai.track);
+		Assert.Equal(Time.time, ai.lastCollisionTime);
+	}
+
+	[Fact]
+	public void ACarChangingLanesMovesASmallerOneAside()
+	{
+		Launch();
+		ClearTrack();
+		Host.Frames(30);
+		Vehicle ai = Beside(Player, 0.1f);
+		ai.ChangeLane(-1);
+		Player.size = 3;
+		ai.size = 1;
+
+		Player.ChangeLane(-1);
+		Player.normXOffset = 0.5f;
+		ai.normXOffset = 0f;
+		Host.Frame();
+
+		Assert.Equal(1, Player.track.trackIndex);
+		Assert.Equal(0, ai.track.trackIndex);
+		Assert.Equal(Time.time, ai.lastCollisionTime);
+	}
+
+	[Fact]
+	public void MovingAlongATrackCrossesNodesBothWays()
+	{
+		Track track = TrackManager.Instance.tracks[1];
+		int node = track.nodes.Length - 1;
+		float progress = 0.5f;
+
+		track.IncSegDist(ref progress, ref node, track.GetSegLength(node) * 0.5f + track.GetSegLength(0) * 0.25f);
+		Assert.Equal(0, node);
+		Assert.Equal(0.25f, progress, 3);
+
+		track.IncSegDist(ref progress, ref node, -track.GetSegLength(0) * 0.5f);
+		Assert.Equal(track.nodes.Length - 1, node);
+		Assert.True(progress > 0.5f && progress < 1f);
+	}
 }
