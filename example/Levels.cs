@@ -9,6 +9,7 @@ public static class Levels
 {
 	public const float TRACK_RADIUS = 19f;
 	const float VERTEX_SPACING = 0.3f;
+	static readonly int STEPS = Mathf.RoundToInt(2 * Mathf.PI * TRACK_RADIUS / VERTEX_SPACING);
 	static readonly float[] CHECKPOINT_DISTANCES = { 0f, 20f, 40f, 60f, 80f, 100f };
 	static Vector3[][][] bakedTracks = new Vector3[3][][];
 	static float[] bakedLengths = new float[3];
@@ -217,7 +218,6 @@ public static class Levels
 		Add<MeshRenderer>(meshObject);
 
 		Track[] tracks = new Track[3];
-		int steps = Mathf.RoundToInt(2 * Mathf.PI * TRACK_RADIUS / VERTEX_SPACING);
 		for (int i = 0; i < tracks.Length; i++)
 		{
 			float radius = TRACK_RADIUS + (i - 1) * global::Track.WIDTH;
@@ -229,8 +229,8 @@ public static class Levels
 				track.colour = Color.white;
 				track.startNodes = new[]
 				{
-					Child("start 0", trackObject, LanePoint(radius, 0, steps)).transform,
-					Child("start 1", trackObject, LanePoint(radius, 4, steps)).transform
+					Child("start 0", trackObject, LanePoint(radius, 0)).transform,
+					Child("start 1", trackObject, LanePoint(radius, 4)).transform
 				};
 			});
 		}
@@ -292,9 +292,9 @@ public static class Levels
 		}
 	}
 
-	static Vector3 LanePoint(float radius, int step, int steps)
+	static Vector3 LanePoint(float radius, int step)
 	{
-		float angle = step * 2 * Mathf.PI / steps;
+		float angle = step * 2 * Mathf.PI / STEPS;
 		return new Vector3(radius * Mathf.Cos(angle), 0, radius * Mathf.Sin(angle));
 	}
 
@@ -303,13 +303,12 @@ public static class Levels
 	/// </summary>
 	static Mesh TrackMesh()
 	{
-		int steps = Mathf.RoundToInt(2 * Mathf.PI * TRACK_RADIUS / VERTEX_SPACING);
 		List<Vector3> vertices = new List<Vector3>();
 		for (int edge = 0; edge < 4; edge++)
 		{
 			float radius = TRACK_RADIUS + (edge - 1.5f) * global::Track.WIDTH;
-			for (int step = 0; step < steps; step++)
-				vertices.Add(LanePoint(radius, step, steps));
+			for (int step = 0; step < STEPS; step++)
+				vertices.Add(LanePoint(radius, step));
 		}
 		Mesh mesh = new Mesh();
 		mesh.vertices = vertices.ToArray();

@@ -67,16 +67,23 @@ public static class Program
 			GUIEd_Object guiObject = go.GetComponent<GUIEd_Object>();
 			if (guiObject != null && go.name == name && go.activeInHierarchy && guiObject.visible)
 			{
-				Vector2 centre = guiObject.screenBounds.center;
-				Host.SetMouse(centre.x, UnityEngine.Screen.height - centre.y);
-				Host.SetMouseButton(0, true);
-				Host.Frame(FRAME_TIME);
-				Host.SetMouseButton(0, false);
-				Host.Frame(FRAME_TIME);
+				ClickAt(guiObject.screenBounds.center);
 				return;
 			}
 		}
 		Console.WriteLine("no GUI object shown named " + name);
+	}
+
+	/// <summary>
+	/// Presses and releases mouse button 0 over the point (pixels, top-left origin), a frame each.
+	/// </summary>
+	public static void ClickAt(Vector2 point)
+	{
+		Host.SetMouse(point.x, UnityEngine.Screen.height - point.y);
+		Host.SetMouseButton(0, true);
+		Host.Frame(FRAME_TIME);
+		Host.SetMouseButton(0, false);
+		Host.Frame(FRAME_TIME);
 	}
 
 	public static string State()

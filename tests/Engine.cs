@@ -20,6 +20,25 @@ public abstract class EngineTest
 	}
 
 	/// <summary>
+	/// What the action printed to standard output.
+	/// </summary>
+	protected static string Printed(System.Action action)
+	{
+		System.IO.StringWriter output = new System.IO.StringWriter();
+		System.IO.TextWriter console = System.Console.Out;
+		System.Console.SetOut(output);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			System.Console.SetOut(console);
+		}
+		return output.ToString();
+	}
+
+	/// <summary>
 	/// A GameObject built inactive, its fields set, then activated, as a scene load does.
 	/// </summary>
 	protected static T Make<T>(string name, System.Action<T> set = null, Transform parent = null) where T : Component

@@ -164,14 +164,9 @@ public class FontTests : EngineTest
 	public void AFontPackListsItsSets()
 	{
 		FontPack pack = Make<FontPack>("pack", p => p.fontsets = new[] { Set("default", "Test"), null });
-		System.IO.StringWriter output = new System.IO.StringWriter();
-		System.IO.TextWriter console = System.Console.Out;
-		System.Console.SetOut(output);
+		string output = Printed(pack.DumpFontSets);
 
-		pack.DumpFontSets();
-
-		System.Console.SetOut(console);
-		Assert.Contains("[FontPack] fontsets[0]: name=default, font=", output.ToString());
-		Assert.Contains("[FontPack] fontsets[1]=null", output.ToString());
+		Assert.Contains("[FontPack] fontsets[0]: name=default, font=", output);
+		Assert.Contains("[FontPack] fontsets[1]=null", output);
 	}
 }

@@ -85,15 +85,8 @@ public abstract class GuiTest : EngineTest
 		}, parent);
 	}
 
-	/// <summary>
-	/// Presses and releases the mouse over the point (top-left origin), a frame each.
-	/// </summary>
 	protected static void Click(Vector2 point)
 	{
-		Host.SetMouse(point.x, UnityEngine.Screen.height - point.y);
-		Host.SetMouseButton(0, true);
-		Host.Frame();
-		Host.SetMouseButton(0, false);
-		Host.Frame();
+		Program.ClickAt(point);
 	}
 }

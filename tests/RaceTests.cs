@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -243,14 +242,9 @@ public class RaceTests : EngineTest
 		Host.Frames(2);
 		Assert.DoesNotContain("Back", GUI.shown);
 
-		StringWriter output = new StringWriter();
-		TextWriter console = System.Console.Out;
-		System.Console.SetOut(output);
-		Click("Cookies");
-		Click("Privacy");
-		System.Console.SetOut(console);
-		Assert.Contains("OpenURL: http://localhost/cookies", output.ToString());
-		Assert.Contains("OpenURL: http://localhost/privacy", output.ToString());
+		string output = Printed(() => { Click("Cookies"); Click("Privacy"); });
+		Assert.Contains("OpenURL: http://localhost/cookies", output);
+		Assert.Contains("OpenURL: http://localhost/privacy", output);
 
 		Click("Menu");
 		Assert.Equal("Main", Application.loadedLevelName);
