@@ -73,6 +73,7 @@ public class GUIEd_Object : MonoBehaviour, IGUIObject
 	Camera _camera;
 	bool _initialised;
 	Vector3 _restPosition;
+	Rect _laidOutBounds;
 
 	public IGUIAnchor anchor
 	{
@@ -285,19 +286,19 @@ public class GUIEd_Object : MonoBehaviour, IGUIObject
 
 		RefreshText();
 
-		foreach (Transform child in transform)
+		foreach (GUIEd_Object guiObject in Children())
 		{
-			GUIEd_Object guiObject = child.GetComponent<GUIEd_Object>();
-			if (guiObject != null)
-			{
-				guiObject.Init(camera, screen);
-			}
+			guiObject.Init(camera, screen);
 		}
 	}
 
 	public void Activate()
 	{
 		RefreshText();
+		foreach (GUIEd_Object guiObject in Children())
+		{
+			guiObject.Activate();
+		}
 	}
 
 	public void Deactivate()
@@ -306,6 +307,35 @@ public class GUIEd_Object : MonoBehaviour, IGUIObject
 		if (slider != null)
 		{
 			slider.enabled = false;
+		}
+		foreach (GUIEd_Object guiObject in Children())
+		{
+			guiObject.Deactivate();
+		}
+	}
+
+	System.Collections.Generic.IEnumerable<GUIEd_Object> Children()
+	{
+		foreach (Transform child in transform)
+		{
+			GUIEd_Object guiObject = child.GetComponent<GUIEd_Object>();
+			if (guiObject != null)
+			{
+				yield return guiObject;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Lays out the text and the slice parts again where the rectangle moved or changed size.
+	/// </summary>
+	void UpdateNodeValues()
+	{
+		if (screenBounds != _laidOutBounds)
+		{
+			_laidOutBounds = screenBounds;
+			OnChange(ChangeFlag.ImagePackIndex);
+			RefreshText();
 		}
 	}
 

@@ -17,16 +17,18 @@ public class GUILayoutFacade : ILocationHandler
 	public GUIFont[] fonts;
 
 	List<GUIEd_Screen> _screens = new List<GUIEd_Screen>();
+	int _screenIndex;
 
 	public GUILayoutFacade(GUIEd_Layout layout)
 	{
 		this.layout = layout;
+		_screenIndex = layout.currentScreen;
 
+		// The fonts load in OnLocalisationLoaded, once the layout's language is known.
 		fonts = new GUIFont[layout.fonts.Length];
 		for (int i = 0; i < fonts.Length; i++)
 		{
 			fonts[i] = new GUIFont(layout.fonts[i]);
-			fonts[i].LoadAndInitialise();
 		}
 
 		// A layout refreshed again keeps its screens and state.
@@ -89,11 +91,13 @@ public class GUILayoutFacade : ILocationHandler
 		if (layout.refresh)
 		{
 			layout.refresh = false;
+			// A refresh for another language keeps the shown screen; a new screen index shows that screen.
+			GUIEd_Screen shown = currentScreen == null || layout.currentScreen != _screenIndex ? layout.CurrentScreen : currentScreen;
 			layout.Refresh();
 
 			GUILayoutFacade refreshed = Facades<GUILayoutFacade>.Instance;
 			refreshed.isRefreshing = true;
-			Facades<FlowFacade>.Instance.ChangeLocation(layout.CurrentScreen.name, null, null);
+			Facades<FlowFacade>.Instance.ChangeLocation(shown.name, null, null);
 			refreshed.isRefreshing = false;
 		}
 	}

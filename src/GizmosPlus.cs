@@ -12,7 +12,7 @@ public static class GizmosPlus
 		// The arc starts half the angle to the left of dir, so it is centred on dir. Rotation is
 		// about world Y.
 		Quaternion leftRayRotation = Quaternion.Euler(0,-angle/2f,0);
-		Quaternion rightRayRotation = Quaternion.Euler(0,angle/(nSegments-1),0);
+		Quaternion rightRayRotation = Quaternion.Euler(0,angle/nSegments,0);
 
 		Vector3 leftRayDirection = dir * distance;
 		leftRayDirection = leftRayRotation * leftRayDirection;

@@ -62,6 +62,14 @@ public class FontTests : EngineTest
 	}
 
 	[Fact]
+	public void TheShippedFontMapsGlyphsToTheirPlaceOnThePage()
+	{
+		GUIFont font = Load(new FontSet { name = "default", languages = new[] { "EN_UK" }, font = (TextAsset)Resources.Load("font") });
+
+		Assert.Equal(96f / 256, Layout(font, "V", 100)[0]._uvCoOrds.x, 4);
+	}
+
+	[Fact]
 	public void KerningAppliesBetweenItsPairOnly()
 	{
 		GUIFont font = Load(Set("default", "Test", "EN_UK"));

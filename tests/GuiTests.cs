@@ -47,15 +47,30 @@ public class GuiTests : GuiTest
 	}
 
 	[Fact]
+	public void FontsLoadInTheLayoutsLanguage()
+	{
+		layout.fonts[0].fontsets = new[] { new FontSet { name = "french", languages = new[] { "FR_FR" }, font = (TextAsset)Resources.Load("font") } };
+		layout.currentLanguage = "FR_FR";
+
+		string output = Printed(() => Host.Frame());
+
+		Assert.Contains("Using Font Set french", output);
+		Assert.DoesNotContain("could not find font set", output);
+	}
+
+	[Fact]
 	public void TextsFollowTheScreenMapAndTheLanguage()
 	{
 		GUIEd_Object missing = Object("missing", results.transform, 0, 0, 100, 20);
 		missing.textid = "NOT_THERE";
+		GUIEd_Object nested = Object("nested", missing.transform, 0, 0, 100, 20);
+		nested.textid = "TITLE";
 		Host.Frame();
 		Flow.FollowLink("Results");
 
 		Assert.Equal("RESULTS", results.localisationRoot);
 		Assert.Equal("Results", title.text);
+		Assert.Equal("Results", nested.text);
 		Assert.Equal(7, title.sprites.Count);
 		Assert.Equal("NOT_THERE", missing.text);
 		Assert.Equal(new[] { "EN_UK", "FR_FR" }, layout.GetLanguages());
@@ -66,6 +81,11 @@ public class GuiTests : GuiTest
 		Assert.Equal("Resultats", title.text);
 		Assert.Equal("http://localhost/fr/cookies", LocalisationFacade.Instance.GetString("LINK_COOKIES"));
 		Assert.False(layout.refresh);
+		Assert.Same(results, Facade.currentScreen);
+
+		layout.currentScreen = 2;
+		Host.Frame();
+		Assert.Same(frontEnd, Facade.currentScreen);
 	}
 
 	[Fact]
@@ -254,6 +274,10 @@ public class GuiTests : GuiTest
 
 		Assert.Equal(2, label.sprites.Count);
 		Assert.Equal(new Vector2(51, -18), label.sprites[0]._worldCoOrds);
+
+		label.transform.localPosition = new Vector3(10, -120, 0);
+		Host.Frame();
+		Assert.Equal(new Vector2(51, -118), label.sprites[0]._worldCoOrds);
 	}
 
 	[Fact]

@@ -112,6 +112,7 @@ public class UtilsTests : EngineTest
 		GizmosPlus.DrawArc(Vector3.zero, Vector3.forward, 90, 4);
 		Assert.Equal(25, Gizmos.drawn.Count);
 		Assert.Equal(new Vector3(-2.828f, 0, 2.828f), Round(Gizmos.drawn[0].from));
+		Assert.Equal(new Vector3(2.828f, 0, 2.828f), Round(Gizmos.drawn[24].to));
 
 		Gizmos.Clear();
 		int objects = Host.Objects.Count();

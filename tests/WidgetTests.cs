@@ -179,6 +179,10 @@ public class WidgetTests : GuiTest
 		Assert.Equal(new Rect(0, 0, 30, 30), slice.GetRect(0));
 		Assert.Equal(new Rect(70, 30, 30, 0), slice.GetRect(5));
 
+		frame.width = 400;
+		Host.Frame();
+		Assert.Equal(new Rect(370, 30, 30, 30), slice.GetRect(8));
+
 		Gizmos.Clear();
 		Host.DrawGizmos(null, frame.gameObject);
 		Assert.Equal(4 * 9 + 8, Gizmos.drawn.Count);
