@@ -287,7 +287,7 @@ public static class Levels
 			checkpoint.transform.eulerAngles = tracks[1].GetAngles(nodeIndex, progress);
 			int order = i;
 			checkpoint.SetActive(false);
-			Add<Checkpoint>(checkpoint, c => { c.order = order; c.distance = CHECKPOINT_DISTANCES[order]; });
+			Add<Checkpoint>(checkpoint, c => c.order = order);
 			checkpoint.SetActive(true);
 		}
 	}

@@ -2,15 +2,17 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A checkpoint at a distance along the track. Passing the next one adds time and counts it; the
-/// first, at the start line, comes round again with each lap.
+/// A checkpoint across the track. The player's car passing the next one, on whatever lane, adds
+/// time and counts it; the first, at the start line, comes round again with each lap.
 /// </summary>
 public class Checkpoint : MonoBehaviour
 {
+	const float PASS_RADIUS = 1f;
+	const float PASS_RADIUS_SQUARED = PASS_RADIUS * PASS_RADIUS;
+
 	public static List<Checkpoint> checkpoints = new List<Checkpoint>();
 
 	public int order;
-	public float distance;
 
 	/// <summary>
 	/// The next one the player has not passed.
@@ -50,8 +52,9 @@ public class Checkpoint : MonoBehaviour
 			return;
 		}
 
-		float lap = NextIndex / checkpoints.Count;
-		if (Vehicle.player.distanceTraveled >= lap * Vehicle.player.track.length + distance)
+		// Passed once the car is near and past the checkpoint's plane.
+		Vector3 position = Vehicle.player.transform.position;
+		if (Vector3.Dot(transform.forward, position - transform.position) >= 0 && MathHelper.DistanceSquared(position, transform.position) < PASS_RADIUS_SQUARED)
 		{
 			game.checkpointsReached++;
 			game.AddTime();

@@ -100,6 +100,7 @@ public class GameController : MonoBehaviour
 
     void Update () 
     {
+        swipe = tap = 0;
         switch(stage)
         {
             case EStage.INTRO:
@@ -147,6 +148,30 @@ public class GameController : MonoBehaviour
                 break;
 
             case EStage.RACING:
+                // A press released near where it began is a tap on that half of the screen; a
+                // horizontal drag past TAP_RADIUS is a swipe, once per drag. Presses that begin in
+                // the top border, where the HUD's buttons are, or while paused, do neither.
+                if(Input.GetMouseButtonDown(0))
+                {
+                    tapPos = Input.mousePosition;
+                    wasTapValid = tapPos.y < Screen.height - INACTIVE_TOP_BORDER;
+                }
+                wasTapValid &= !paused;
+                if(wasTapValid)
+                {
+                    Vector3 drag = Input.mousePosition - tapPos;
+                    if(!Input.GetMouseButton(0))
+                    {
+                        wasTapValid = false;
+                        if(drag.sqrMagnitude <= TAP_RADIUS_SQUARED)
+                            tap = tapPos.x < Screen.width * 0.5f ? -1 : 1;
+                    }
+                    else if(Mathf.Abs(drag.x) > TAP_RADIUS)
+                    {
+                        wasTapValid = false;
+                        swipe = (int)Mathf.Sign(drag.x);
+                    }
+                }
                 if(Vehicle.player.onBurnoutActivate)
                 {
                     AudioFacade.Instance.SetMusicVol(0f, 0f, 0.5f);
@@ -162,6 +187,7 @@ public class GameController : MonoBehaviour
                 if(timeRemaining <= 0 && Vehicle.player.speed == 0)
                 {
                     stage = EStage.RESULTS;
+                    PlayerData.SetPersonalBest(PlayerData.playerVehicle, Vehicle.player.distanceTraveled);
                     VehicleCam.Instance.camType = ECamType.CIRCLE;
 				    AudioFacade.Instance.StartMusic("IngameLoop1", 1f, true, MUSIC_VOL);
 				    Facades<FlowFacade>.Instance.FollowLink("Results");

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// A barrier, boost or pickup on a lane; a vehicle hits it once.
+/// A barrier, boost or pickup on a lane; a vehicle hits it once, and it comes back once it is out
+/// of the player's active area, so each lap has it again.
 /// </summary>
 public class Obstacle : TrackItem
 {
@@ -23,7 +24,7 @@ public class Obstacle : TrackItem
 		if (hit)
 			return;
 
-		hit = true;
+		SetHit(true);
 		switch (type)
 		{
 			case EObstacle.Barrier:
@@ -39,9 +40,19 @@ public class Obstacle : TrackItem
 				vehicle.PickupCollected();
 				break;
 		}
+	}
 
+	void Update()
+	{
+		if (hit && !GameController.Instance.IsInActiveArea(transform.position))
+			SetHit(false);
+	}
+
+	void SetHit(bool value)
+	{
+		hit = value;
 		Renderer shown = renderer;
 		if (shown != null)
-			shown.enabled = false;
+			shown.enabled = !value;
 	}
 }

@@ -11,4 +11,13 @@ public static class PlayerData
 	{
 		return PlayerPrefs.GetFloat("PersonalBest_" + vehicle, 0f);
 	}
+
+	/// <summary>
+	/// Keeps the distance as the vehicle's personal best where it beats it.
+	/// </summary>
+	public static void SetPersonalBest(EVehicle vehicle, float distance)
+	{
+		if (distance > GetPersonalBest(vehicle))
+			PlayerPrefs.SetFloat("PersonalBest_" + vehicle, distance);
+	}
 }

@@ -10,6 +10,7 @@ public class RaceTests : EngineTest
 	public RaceTests()
 	{
 		PlayerData.playerVehicle = EVehicle.F1;
+		typeof(HUD).GetField("showSteerTutorial", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
 		Levels.Start();
 		Host.Frames(10);
 	}
@@ -36,8 +37,21 @@ public class RaceTests : EngineTest
 
 	static void ClearTrack()
 	{
-		foreach (Obstacle obstacle in TrackManager.Instance.obstacles)
-			obstacle.hit = true;
+		TrackManager.Instance.obstacles.Clear();
+	}
+
+	static void Behind(Checkpoint checkpoint, Track lane)
+	{
+		Player.SetPos(lane.GetClosestNodeIndex(checkpoint.transform.position), 0f, lane);
+		Player.Move(-0.3f);
+	}
+
+	static void EndRace()
+	{
+		Keys(true, KeyCode.Keypad4, KeyCode.Keypad2, KeyCode.Z);
+		Host.Frame();
+		Keys(false, KeyCode.Keypad4, KeyCode.Keypad2, KeyCode.Z);
+		Host.Frame();
 	}
 
 	static Obstacle Ahead(EObstacle type, float distance)
@@ -143,27 +157,106 @@ public class RaceTests : EngineTest
 		ClearTrack();
 		float start = Game.timeRemaining;
 
-		Player.distanceTraveled = 19.99f;
-		Host.Frames(2);
+		Behind(Checkpoint.checkpoints[1], Player.track);
+		Host.Frames(10);
 		Assert.Equal(1, Game.checkpointsReached);
-		Assert.Equal(start + 20f, Game.timeRemaining, 0);
+		Assert.InRange(Game.timeRemaining - start, 19.5f, 20f);
 
-		Player.distanceTraveled = 39.99f;
-		Host.Frames(2);
+		Behind(Checkpoint.checkpoints[2], Player.track);
+		Host.Frames(10);
 		Assert.Equal(2, Game.checkpointsReached);
-		Assert.Equal(start + 39f, Game.timeRemaining, 0);
+		Assert.InRange(Game.timeRemaining - start, 38f, 38.5f);
 		Assert.Same(Checkpoint.checkpoints[3], Checkpoint.nextCheckpoint);
 
-		Keys(true, KeyCode.Keypad4, KeyCode.Keypad2, KeyCode.Z);
-		Host.Frame();
-		Keys(false, KeyCode.Keypad4, KeyCode.Keypad2, KeyCode.Z);
-		Host.Frame();
+		EndRace();
 
 		Assert.Equal(EStage.RESULTS, Game.stage);
 		Assert.Equal("Results", Facades<FlowFacade>.Instance.location);
 		Assert.True(Facades<GUILayoutFacade>.Instance.currentScreen.name == "Results");
 		Host.Frame();
 		Assert.Equal(ECamType.CIRCLE, VehicleCam.Instance.camType);
+	}
+
+	[Fact]
+	public void ACheckpointCountsWhereItStandsOnAnyLane()
+	{
+		Launch();
+		ClearTrack();
+		Behind(Checkpoint.checkpoints[1], TrackManager.Instance.tracks[0]);
+
+		Host.Frame();
+		Assert.Equal(0, Game.checkpointsReached);
+		Host.Frames(10);
+		Assert.Equal(1, Game.checkpointsReached);
+	}
+
+	[Fact]
+	public void AnObstacleComesBackOnceOutOfTheActiveArea()
+	{
+		Launch();
+		ClearTrack();
+		Host.Frames(30);
+		Obstacle pickup = Ahead(EObstacle.Pickups, 0.3f);
+		RunUntilHit(pickup);
+		Assert.False(pickup.renderer.enabled);
+
+		Host.Frames(30);
+		Assert.False(pickup.hit);
+		Assert.True(pickup.renderer.enabled);
+
+		Player.SetPos(pickup.nodeIndex, pickup.normSegProgress);
+		Player.Move(-0.3f);
+		VehicleCam.Instance.SnapToTarget();
+		RunUntilHit(pickup);
+		Assert.Equal(2, Player.numPickupsCollected);
+	}
+
+	[Fact]
+	public void AnEndedRaceKeepsItsDistanceAsTheBestWhereItBeatsIt()
+	{
+		Launch();
+		ClearTrack();
+		Host.Frames(30);
+		float distance = Player.distanceTraveled;
+
+		EndRace();
+		Assert.Equal(distance, PlayerData.GetPersonalBest(EVehicle.F1));
+
+		Game.stage = EStage.RACING;
+		Player.distanceTraveled = 1f;
+		Host.Frame();
+		Assert.Equal(EStage.RESULTS, Game.stage);
+		Assert.Equal(distance, PlayerData.GetPersonalBest(EVehicle.F1));
+	}
+
+	[Fact]
+	public void TapsAndSwipesSteerOutsideTheTopBorderAndThePause()
+	{
+		Launch();
+		ClearTrack();
+		Host.Frames(30);
+
+		Host.SetMouse(600, 300);
+		Host.SetMouseButton(0, true);
+		Host.Frame();
+		Host.SetMouse(580, 300);
+		Host.Frame();
+		Assert.Equal(1, Player.track.trackIndex);
+		Host.SetMouse(400, 300);
+		Host.Frames(30);
+		Host.SetMouseButton(0, false);
+		Host.Frame();
+		Assert.Equal(1, Player.track.trackIndex);
+
+		Program.ClickAt(new Vector2(900, 8));
+		Game.paused = true;
+		Program.ClickAt(new Vector2(900, 400));
+		Game.paused = false;
+		Host.Frames(2);
+		Assert.Equal(1, Player.track.trackIndex);
+
+		Program.ClickAt(new Vector2(900, 400));
+		Assert.Equal(2, Player.track.trackIndex);
 	}
 
 	[Fact]
