@@ -331,9 +331,10 @@ public class GUIEd_Object : MonoBehaviour, IGUIObject
 	/// </summary>
 	void UpdateNodeValues()
 	{
-		if (screenBounds != _laidOutBounds)
+		Rect rect = screenBounds;
+		if (rect != _laidOutBounds)
 		{
-			_laidOutBounds = screenBounds;
+			_laidOutBounds = rect;
 			OnChange(ChangeFlag.ImagePackIndex);
 			RefreshText();
 		}
