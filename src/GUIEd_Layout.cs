@@ -208,12 +208,12 @@ public class GUIEd_Layout : MonoBehaviour
         if (localisation != null)
         {
             LocalisationFacade.Instance.Initialise(_currentLanguage, localisation.text.LoadJson());
-            _layout.OnLocalisationLoaded(true);
         }
         else
         {
             Debug.LogWarning("GUIEd_Layout: localisation TextAsset not set");
         }
+        _layout.OnLocalisationLoaded(true);
 
         RefreshScreenArrays();
         GetLanguages();

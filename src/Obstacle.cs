@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// A barrier, boost or pickup on a lane; a vehicle hits it once, and it comes back once it is out
-/// of the player's active area, so each lap has it again.
+/// A barrier, boost or pickup on a lane; a vehicle hits it once, and it comes back once it leaves
+/// the player's active area, so each lap has it again.
 /// </summary>
 public class Obstacle : TrackItem
 {
@@ -12,6 +12,8 @@ public class Obstacle : TrackItem
 
 	[System.NonSerialized]
 	public bool hit;
+
+	bool _wasInActiveArea;
 
 	void Awake()
 	{
@@ -44,8 +46,10 @@ public class Obstacle : TrackItem
 
 	void Update()
 	{
-		if (hit && !GameController.Instance.IsInActiveArea(transform.position))
+		bool inActiveArea = GameController.Instance.IsInActiveArea(transform.position);
+		if (hit && _wasInActiveArea && !inActiveArea)
 			SetHit(false);
+		_wasInActiveArea = inActiveArea;
 	}
 
 	void SetHit(bool value)

@@ -59,6 +59,19 @@ public class GuiTests : GuiTest
 	}
 
 	[Fact]
+	public void ALayoutWithoutLocalisationShowsTextIds()
+	{
+		layout.localisation = null;
+
+		string output = Printed(() => Host.Frame());
+
+		Assert.Contains("localisation TextAsset not set", output);
+		Assert.Same(hud, Facade.currentScreen);
+		Assert.Equal("TITLE", title.text);
+		Assert.Equal(5, title.sprites.Count);
+	}
+
+	[Fact]
 	public void TextsFollowTheScreenMapAndTheLanguage()
 	{
 		GUIEd_Object missing = Object("missing", results.transform, 0, 0, 100, 20);

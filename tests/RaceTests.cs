@@ -212,6 +212,23 @@ public class RaceTests : EngineTest
 	}
 
 	[Fact]
+	public void AnObstacleOutsideTheActiveAreaActsOnceOnACar()
+	{
+		Launch();
+		ClearTrack();
+		Host.Frames(30);
+		Vehicle ai = Beside(Player, 8f);
+		ai.numPickupsCollected = 0;
+		Obstacle pickup = Ahead(EObstacle.Pickups, 8.15f);
+
+		Host.Frames(40);
+
+		Assert.False(Game.IsInActiveArea(pickup.transform.position));
+		Assert.True(pickup.hit);
+		Assert.Equal(1, ai.numPickupsCollected);
+	}
+
+	[Fact]
 	public void AnEndedRaceKeepsItsDistanceAsTheBestWhereItBeatsIt()
 	{
 		Launch();
