@@ -156,12 +156,7 @@ public class GUIEd_Camera : MonoBehaviour
 		if (!_transitioning) return;
 		float alpha = 1f;
 
-		// get the current screen component
-		ScreenBase gui = Facades<GUILayoutFacade>.Instance.currentScreen.GetComponent<ScreenBase>();
-		if (gui == null)
-		{
-			_transitionTime += Time.deltaTime;
-		}
+		_transitionTime += Time.deltaTime;
 
 		if (_transitionTime < _transitionDuration)
 		{

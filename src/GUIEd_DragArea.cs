@@ -63,9 +63,13 @@ public class GUIEd_DragArea : MonoBehaviour
 
 	void ProcessMouse(Rect bounds)
 	{
-		_previousPosition = _currentPosition;
-		// Input origin is bottom-left; y is flipped to match the top-down screenBounds.
-		_currentPosition = new Vector2(Input.mousePosition.x, Facades<GUILayoutFacade>.Instance.ScreenHeight - Input.mousePosition.y);
+		// A tracked touch keeps the positions to itself, so its end reports its own last movement.
+		if (_fingerId == -1)
+		{
+			_previousPosition = _currentPosition;
+			// Input origin is bottom-left; y is flipped to match the top-down screenBounds.
+			_currentPosition = new Vector2(Input.mousePosition.x, Facades<GUILayoutFacade>.Instance.ScreenHeight - Input.mousePosition.y);
+		}
 
 		if (_mouseDown)
 		{
@@ -106,7 +110,6 @@ public class GUIEd_DragArea : MonoBehaviour
 	void ProcessTouches(Rect bounds)
 	{
 		Touch? newTouch = null;
-		_previousPosition = _currentPosition;
 
 		// find first touch if we don't have one
 		if (_fingerId == -1)
@@ -159,6 +162,7 @@ public class GUIEd_DragArea : MonoBehaviour
 
 			if (newTouch != null)
 			{
+				_previousPosition = _currentPosition;
 				_currentPosition = GetTouchPosition((Touch)newTouch);
 			}
 			else

@@ -199,7 +199,8 @@ public class GUIEd_Layout : MonoBehaviour
 
     private void LoadLocalisationScreenMap()
     {
-        _screenLocMap = screenLocalisationMap.text.LoadJson();
+        if (screenLocalisationMap != null)
+            _screenLocMap = screenLocalisationMap.text.LoadJson();
     }
 
     private void LoadLocalisation()

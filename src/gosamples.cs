@@ -115,6 +115,13 @@ public class GUIEd_Screen : MonoBehaviour, IGUIObject
 	
 	public void Activate()
 	{
+		// A screen shown again while it slides out ends the slide first.
+		if (_transitioning && _transition == transitionOnHide)
+		{
+			_transitionEndTime = Time.time;
+			UpdateTransition();
+		}
+
 		bool wasActive = isActive;
 		bool isRefreshing = Facades<GUILayoutFacade>.Instance.isRefreshing;
 		
@@ -170,6 +177,8 @@ public class GUIEd_Screen : MonoBehaviour, IGUIObject
 			{
 				if (!isRefreshing)
 				{
+					// The screen stays shown while it slides out; UpdateTransition hides it at the end.
+					gameObject.SetActive(true);
 					StartTransition(transitionOnHide);
 				}
 			}
@@ -203,6 +212,11 @@ public class GUIEd_Screen : MonoBehaviour, IGUIObject
 		{
 			transform.position = _transitionEndPos;
 			_transitioning = false;
+			if (_transition == transitionOnHide)
+			{
+				transform.position = Vector3.zero;
+				gameObject.SetActive(false);
+			}
 			return;
 		}
 		transform.position = Easing.Ease(_transition.easing, _transition.duration - _transitionEndTime + Time.time, _transition.duration, _transitionStartPos, _transitionEndPos);
@@ -241,7 +255,7 @@ public class GUIEd_Screen : MonoBehaviour, IGUIObject
         			}
         		}
     		
-        		if (!value && onScreenDeactivated != null)
+        		if (!value && !selfControlled && onScreenDeactivated != null)
         		{
         		    onScreenDeactivated();
         		}
@@ -639,6 +653,7 @@ public class GUIEd_Screen : MonoBehaviour, IGUIObject
 			if (drawStyle == EditorDrawStyle.BoxCross)
 			{
 				color.a *= 0.5f;
+				Gizmos.color = color;
 				Vector3 centre = (tl + br) * 0.5f;
 				Vector3 crossHalf = new Vector3(9.0f, 9.0f, 0.0f);
 				Vector3 crossStart = centre - crossHalf;

@@ -59,9 +59,10 @@ public class GuiTests : GuiTest
 	}
 
 	[Fact]
-	public void ALayoutWithoutLocalisationShowsTextIds()
+	public void ALayoutWithoutLocalisationOrScreenMapShowsTextIds()
 	{
 		layout.localisation = null;
+		layout.screenLocalisationMap = null;
 
 		string output = Printed(() => Host.Frame());
 
@@ -175,15 +176,17 @@ public class GuiTests : GuiTest
 	}
 
 	[Fact]
-	public void ScreensTransitionInAndSelfControlledOnesCallThemselves()
+	public void ScreensTransitionInAndOutAndSelfControlledOnesCallThemselves()
 	{
 		results.transitionOnShow.enabled = true;
 		results.transitionOnShow.start = new Vector2(50, 0);
 		results.transitionOnShow.duration = 0.5f;
 		results.transitionOnShow.easing = Easing.EaseType.InAndOut;
-		int selfCalls = 0;
+		results.transitionOnHide = new GUIEd_Screen.Transition { enabled = true, end = new Vector2(-50, 0), duration = 0.5f };
+		int selfCalls = 0, selfDeactivations = 0;
 		frontEnd.selfControlled = true;
 		frontEnd.onScreenActivated = (location, link, linkData) => selfCalls++;
+		frontEnd.onScreenDeactivated = () => selfDeactivations++;
 		Host.Frame();
 
 		Flow.FollowLink("Results");
@@ -195,6 +198,15 @@ public class GuiTests : GuiTest
 
 		Flow.FollowLink("FrontEnd");
 		Assert.Equal(1, selfCalls);
+		Host.Frames(8);
+		Assert.True(results.isActive);
+		Assert.InRange(results.transform.position.x, -600f, -1f);
+		Host.Frames(8);
+		Assert.False(results.isActive);
+		Assert.Equal(0f, results.transform.position.x);
+
+		frontEnd.Deactivate();
+		Assert.Equal(1, selfDeactivations);
 	}
 
 	[Fact]

@@ -131,7 +131,7 @@ public class WidgetTests : GuiTest
 		Host.SetTouches();
 		Host.Frame();
 
-		Assert.Equal(new[] { "start", "end (0.0, 0.0) (30.0, 30.0)", "start", "end (0.0, 0.0) (10.0, 10.0)" }, motion);
+		Assert.Equal(new[] { "start", "end (0.0, 0.0) (30.0, 30.0)", "start", "end (10.0, -10.0) (10.0, 10.0)" }, motion);
 	}
 
 	[Fact]
@@ -223,6 +223,7 @@ public class WidgetTests : GuiTest
 		Host.Frame();
 		GUILayoutFacade gui = Facades<GUILayoutFacade>.Instance;
 		List<float> calls = new List<float>();
+		hud.gameObject.AddComponent<ScreenBase>();
 
 		layout.guiCamera.DoTransition(() => calls.Add(Time.time), 0.3f);
 		Assert.False(gui.isInteractive);
