@@ -59,6 +59,12 @@ public class FontTests : EngineTest
 		Assert.Equal(7f, font.GetCharacterFontHeight((short)'A'));
 		Assert.Equal(10, font._pFontLineHeight);
 		Assert.Equal("Test", font._pFontFace);
+
+		FontSet wide = Set("default", "Wide", "EN_UK");
+		wide.font = new TextAsset(wide.font.text.Replace("scaleW='100'", "scaleW='200'"));
+		Rect uv = Layout(Load(wide), "B", 100)[0]._uvCoOrds;
+		Assert.Equal(0.1f, uv.x, 4);
+		Assert.Equal(0.025f, uv.width, 4);
 	}
 
 	[Fact]
@@ -94,6 +100,10 @@ public class FontTests : EngineTest
 		Assert.Equal(new[] { 1, 2, 3 }, Lines(broken));
 		Assert.Equal(new Vector2(0, -10), broken[1]._worldCoOrds);
 		Assert.Equal(new Vector2(0, -30), broken[2]._worldCoOrds);
+
+		BetterList<GUIFontSpriteData> windows = Layout(font, "A\r\nB\r\n\r\nA", 100);
+		Assert.Equal(new Vector2(0, -10), windows[1]._worldCoOrds);
+		Assert.Equal(new Vector2(0, -30), windows[2]._worldCoOrds);
 	}
 
 	static int[] Lines(BetterList<GUIFontSpriteData> sprites)

@@ -167,14 +167,22 @@ namespace SRF
                 }
             }
 
+            if (_fontSet == null)
+            {
+                Debug.LogError(_fontPack.name + ": no font set named default either.");
+                return;
+            }
+
             Debug.Log("Using Font Set " + _fontSet.name);
             if (_fontSet.font == null)
             {
                 Debug.Log("_fontSet.font == null");
+                return;
             }
             else if (_fontSet.font.text == null)
             {
                 Debug.Log("_fontSet.font.text == null");
+                return;
             }
 
             Neuron.cheapMode = true;
@@ -933,7 +941,7 @@ namespace SRF
         {
             get
             {
-                return _fontSet.scale;
+                return _fontSet == null ? 1f : _fontSet.scale;
             }
         }
 
@@ -1004,13 +1012,13 @@ namespace SRF
 				
 				if (character == '\n')
 				{
-					// multiple returns need to accumulate line breaks
-					if (sprites.Count > 0)
+					// multiple returns need to accumulate line breaks; the \n of a \r\n adds none
+					if (sprites.Count > 0 && lastChar_underling != '\r')
 					{
 						sprites[sprites.Count-1]._break += 1;
 					}
 					
-                    lastChar_underling = character;
+                    lastChar_underling = lastChar_underling == '\r' ? '\0' : character;
 					continue;
 				}
 
@@ -1032,13 +1040,14 @@ namespace SRF
                 );
 				
 				float texelDensityLocal = 1f / _pFontScaleH;
+				float texelDensityLocalX = 1f / _pFontScaleW;
 				
-				asset.x = asset.x * texelDensityLocal;
+				asset.x = asset.x * texelDensityLocalX;
                 asset.y = asset.y * texelDensityLocal;
 				
 				asset.y = 1f - asset.y;
 				
-				asset.width = asset.width * texelDensityLocal;
+				asset.width = asset.width * texelDensityLocalX;
 				asset.height = asset.height * texelDensityLocal;
 
                 if (lastChar != null && lastChar._kerningDictionary.ContainsKey(gch._charId))
