@@ -67,7 +67,7 @@ public class GameController : MonoBehaviour
     private Vector3 tapPos;
     private bool wasTapValid;
 
-    private float MAX_MOUSE_PULLBACK = Screen.height*0.5f;
+    private float MAX_MOUSE_PULLBACK;
     private float INACTIVE_TOP_BORDER;
     private float NORM_MIN_DRAG_Y_DIST;
 
@@ -79,6 +79,7 @@ public class GameController : MonoBehaviour
     {
         Instance = this;
         startTime = Time.time;
+        MAX_MOUSE_PULLBACK = Screen.height*0.5f;
         INACTIVE_TOP_BORDER = Screen.height*0.1f;
         NORM_MIN_DRAG_Y_DIST = Screen.height*0.01f;
         Vehicle.player = GameResourceManager.Get<Vehicle>(PlayerData.playerVehicle);
@@ -226,7 +227,6 @@ public class GameController : MonoBehaviour
         }
 
         onSecond = Mathf.CeilToInt(timeRemaining) != prevSeconds;
-        prevSeconds = Mathf.CeilToInt(Instance.timeRemaining);
         if(onSecond && timeRemaining < WARNING_TIME + 1 && timeRemaining < prevSeconds)
         {
             if(timeRemaining == 0)
@@ -238,6 +238,7 @@ public class GameController : MonoBehaviour
                 AudioFacade.Instance.PlaySound("beep3");
             }
         }
+        prevSeconds = Mathf.CeilToInt(Instance.timeRemaining);
         if(crowdCheer.volume != targetCheerVol)
         {
             crowdCheer.volume = Mathf.Clamp01(crowdCheer.volume + Mathf.Sign(targetCheerVol - crowdCheer.volume) * Time.deltaTime);

@@ -21,6 +21,7 @@ public class Track : MonoBehaviour
 	public void GenerateTrack ()
 	{
 		TrackGenerator.Generate (startNodes, out nodes, out bezierControls, out length);
+		sortedNodes = null;
 	}
 
 	public int GetClosestNodeIndex (Vector3 pos)

@@ -25,7 +25,7 @@ public class TrackGenerator : MonoBehaviour
 
 		List<Vector3> verts = new List<Vector3> ();
 		foreach (Vector3 vert in mesh.vertices) {
-			if (verts.Contains (vert))
+			if (verts.Contains (vert * meshScale))
 				continue;
 			
 			bool removeThis = false;

@@ -298,7 +298,7 @@ public class Vehicle : TrackItem
 		}
 
 		int dir = Random.value < 0.5f ? -1 : 1;
-		ChangeLane(IsThereALaneToMoveInto(dir) ? dir : -dir);
+		ChangeLane(IsThereALaneToMoveInto(dir) ? dir : -dir, timeMulti);
 	}
 
 	public bool IsThereALaneToMoveInto(int direction)

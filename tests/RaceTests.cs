@@ -19,12 +19,12 @@ public class RaceTests : EngineTest
 	static Vehicle Player { get { return Vehicle.player; } }
 	static HUD Hud { get { return HUD.Instance; } }
 
-	static void PullBack()
+	static void PullBack(float screenScale = 1f)
 	{
-		Host.SetMouse(512, 400);
+		Host.SetMouse(512 * screenScale, 400 * screenScale);
 		Host.SetMouseButton(0, true);
 		Host.Frame();
-		Host.SetMouse(512, 100);
+		Host.SetMouse(512 * screenScale, 100 * screenScale);
 		Host.Frames(20);
 	}
 
@@ -92,6 +92,18 @@ public class RaceTests : EngineTest
 		Assert.Equal(20f, Game.timeRemaining, 1);
 		Assert.Equal(ECamType.BEHIND, VehicleCam.Instance.camType);
 		Assert.Contains(Host.Objects, go => go.name == "Sound IngameLoop1" && go.GetComponent<AudioSource>().isPlaying);
+	}
+
+	[Fact]
+	public void ThePullIsMeasuredOnTheScreenAsTheRaceStarts()
+	{
+		Host.LoadLevel("Game");
+		Host.SetScreen(512, 384);
+		Host.Frames(10);
+
+		PullBack(0.5f);
+
+		Assert.InRange(Game.pullbackLine.lineLength, 0.7f, 0.85f);
 	}
 
 	[Fact]
