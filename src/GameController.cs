@@ -366,10 +366,10 @@ public class GameController : MonoBehaviour
         }
         else if(distance <= 0.99f/5)
         {
-            Vehicle burninngVehicle = vehicle1.burnout > 0 ? vehicle1 : (vehicle2.burnout > 0) ? vehicle2 : null;
-            if(burninngVehicle)
+            Vehicle burningVehicle = vehicle1.burnout > 0 ? vehicle1 : (vehicle2.burnout > 0) ? vehicle2 : null;
+            if(burningVehicle)
             {
-                Vehicle other = (burninngVehicle == vehicle1 ? vehicle2 : vehicle1);
+                Vehicle other = (burningVehicle == vehicle1 ? vehicle2 : vehicle1);
                 other.ChangeLane_AI(0.5f);
                 other.lastCollisionTime = Time.time;
             }

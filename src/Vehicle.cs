@@ -237,12 +237,12 @@ public class Vehicle : TrackItem
 		base.Move(distance);
 		
 		// Position on current piece of track
-		transform.position += transform.right * 0.165f * f1(normXOffset);
+		transform.position += transform.right * 0.165f * LaneOffsetCurve(normXOffset);
 		// Yaw scales with 10 / laneChangeTime, so quicker changes turn the body further.
-		turn.transform.localEulerAngles = Vector3.up * f2(normXOffset) * 10f / laneChangeTime;
+		turn.transform.localEulerAngles = Vector3.up * BodyYawCurve(normXOffset) * 10f / laneChangeTime;
 		
-		wheelTurnL.localEulerAngles = Vector3.up * f3(normXOffset) * 10f / laneChangeTime;
-		wheelTurnR.localEulerAngles = Vector3.up * f3(normXOffset) * 10f / laneChangeTime;
+		wheelTurnL.localEulerAngles = Vector3.up * WheelSteerCurve(normXOffset) * 10f / laneChangeTime;
+		wheelTurnR.localEulerAngles = Vector3.up * WheelSteerCurve(normXOffset) * 10f / laneChangeTime;
 
 		// Wheel rotation
 		wheelRot += distance * 2000f;
@@ -441,9 +441,9 @@ public class Vehicle : TrackItem
 	}
 
 	/// <summary>
-	/// Cosine ease that keeps the sign: f1(0) = 0 and f1(±1) = ±1.
+	/// Cosine ease that keeps the sign: LaneOffsetCurve(0) = 0 and LaneOffsetCurve(±1) = ±1.
 	/// </summary>
-	float f1(float t)
+	float LaneOffsetCurve(float t)
 	{
 		t = Mathf.Clamp(t, -1f, 1f);
 		return (1 - Mathf.Cos(t * Mathf.PI)) * 0.5f * Mathf.Sign(t);
@@ -451,7 +451,7 @@ public class Vehicle : TrackItem
 	/// <summary>
 	/// Zero at both ends and at its peak at ±0.5, so the body yaws only mid-change.
 	/// </summary>
-	float f2(float t)
+	float BodyYawCurve(float t)
 	{
 		t = Mathf.Clamp(t, -1f, 1f);
 		return -Mathf.Sin(t * Mathf.PI);
@@ -459,7 +459,7 @@ public class Vehicle : TrackItem
 	/// <summary>
 	/// Full sine period, so the wheels steer one way and then back.
 	/// </summary>
-	float f3(float t)
+	float WheelSteerCurve(float t)
 	{
 		t = Mathf.Clamp(t, -1f, 1f);
 		return Mathf.Sin(t * Mathf.PI * 2);

@@ -984,21 +984,21 @@ namespace SRF
 			int lineNumber = 0;
 			float x = 0f;
 			GUIFontChar lastChar = null;
-			char lastChar_underling = '\0';
+			char previousCharacter = '\0';
 			
 			foreach (char character in text)
 			{				
 				if (character == '\t')
 				{
 					// tabs are a NOP (really bad pixel justification will occur)
-                    lastChar_underling = character;
+                    previousCharacter = character;
 					continue;
 				}
 				
 				if (character == '\r')
 				{
 					// multiple returns need to accumulate line breaks
-					if (lastChar_underling != '\n')
+					if (previousCharacter != '\n')
 					{
 						if (sprites.Count > 0)
 						{
@@ -1006,23 +1006,23 @@ namespace SRF
 						}
 					}
 					
-                    lastChar_underling = character;
+                    previousCharacter = character;
 					continue;
 				}
 				
 				if (character == '\n')
 				{
 					// multiple returns need to accumulate line breaks; the \n of a \r\n adds none
-					if (sprites.Count > 0 && lastChar_underling != '\r')
+					if (sprites.Count > 0 && previousCharacter != '\r')
 					{
 						sprites[sprites.Count-1]._break += 1;
 					}
 					
-                    lastChar_underling = lastChar_underling == '\r' ? '\0' : character;
+                    previousCharacter = previousCharacter == '\r' ? '\0' : character;
 					continue;
 				}
 
-                lastChar_underling = character;
+                previousCharacter = character;
 				
                 GUIFontChar gch = GetCharFromId((short)character);
 				
