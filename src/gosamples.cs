@@ -197,7 +197,7 @@ public class GUIEd_Screen : MonoBehaviour, IGUIObject
 			return;
 		}
 		
-		GUILayoutFacade gui = (GUILayoutFacade)Facades<GUILayoutFacade>.Instance;
+		GUILayoutFacade gui = Facades<GUILayoutFacade>.Instance;
 		_transitionStartPos = new Vector3(transition.start.x * 0.01f * gui.ScreenWidth, transition.start.y * 0.01f * gui.ScreenHeight, 0.0f);
 		_transitionEndPos = new Vector3(transition.end.x * 0.01f * gui.ScreenWidth, transition.end.y * 0.01f * gui.ScreenHeight, 0.0f);
 		_transitionEndTime = transition.duration + Time.time;
@@ -269,7 +269,7 @@ public class GUIEd_Screen : MonoBehaviour, IGUIObject
 		{
 			return;
 		}
-		GUILayoutFacade gui = (GUILayoutFacade)Facades<GUILayoutFacade>.Instance;
+		GUILayoutFacade gui = Facades<GUILayoutFacade>.Instance;
 		if(gui != null && gui.ScreenHeight != 0 && gui.ScreenWidth != 0)
 		{
 			Refresh();
@@ -331,7 +331,7 @@ public class GUIEd_Screen : MonoBehaviour, IGUIObject
 	{
 	    get
 	    {
-	        return (IGUIObject)this;
+	        return this;
 	    }
 	    
 		set
@@ -556,8 +556,8 @@ public class GUIEd_Screen : MonoBehaviour, IGUIObject
 			return Rect.MinMaxRect(0, 0, 0, 0);
 		}
 		
-		float height = (float)(camera.orthographicSize * 2);
-        float width = (float)(height * camera.aspect);
+		float height = camera.orthographicSize * 2;
+        float width = height * camera.aspect;
 		
 		Vector2 pos = new Vector2(width * -0.5f, height * 0.5f);
 		
@@ -933,22 +933,20 @@ public class GUIEd_Slice : MonoBehaviour
 	
 	void OnDrawGizmosSelected()
 	{
-		GUIEd_Slice slice = this;
-		
-		Color col = slice._guiObject.gizmoColor;
+		Color col = _guiObject.gizmoColor;
 		col.a = 0.2f;
 		
-		slice._packImage0.Draw(slice._guiObject.GuiCamera, col);
-		slice._packImage1.Draw(slice._guiObject.GuiCamera, col);
-		slice._packImage2.Draw(slice._guiObject.GuiCamera, col);
-		slice._packImage3.Draw(slice._guiObject.GuiCamera, col);
+		_packImage0.Draw(_guiObject.GuiCamera, col);
+		_packImage1.Draw(_guiObject.GuiCamera, col);
+		_packImage2.Draw(_guiObject.GuiCamera, col);
+		_packImage3.Draw(_guiObject.GuiCamera, col);
 		
-		slice._packImage4.Draw(slice._guiObject.GuiCamera, col);
-		slice._packImage5.Draw(slice._guiObject.GuiCamera, col);
-		slice._packImage6.Draw(slice._guiObject.GuiCamera, col);
-		slice._packImage7.Draw(slice._guiObject.GuiCamera, col);
+		_packImage4.Draw(_guiObject.GuiCamera, col);
+		_packImage5.Draw(_guiObject.GuiCamera, col);
+		_packImage6.Draw(_guiObject.GuiCamera, col);
+		_packImage7.Draw(_guiObject.GuiCamera, col);
 		
-		slice._packImage8.Draw(slice._guiObject.GuiCamera, col);
+		_packImage8.Draw(_guiObject.GuiCamera, col);
 	}
 }
 public class GUIEd_Styles : MonoBehaviour 

@@ -238,9 +238,8 @@ namespace SRF
 
         private void InitialiseLineBuffer()
         {
-            int bufferCapacity = buffer_capacity;
-            _spritesInLine = new BetterList<BetterList<GUIFontSpriteData>>(bufferCapacity);
-            for (int i = 0; i < bufferCapacity; ++i)
+            _spritesInLine = new BetterList<BetterList<GUIFontSpriteData>>(buffer_capacity);
+            for (int i = 0; i < buffer_capacity; ++i)
             {
                 _spritesInLine[i] = new BetterList<GUIFontSpriteData>(64);
             }
@@ -284,7 +283,7 @@ namespace SRF
             int numberOfLines = sprites[totalCharacters - 1]._lineNumber;
             int charactersPassed = 0;
 
-            float gapBetweenTheLinesBaseLine = (float)_pFontLineHeight * scale * lineHeightScale;
+            float gapBetweenTheLinesBaseLine = _pFontLineHeight * scale * lineHeightScale;
 
             ClearLineBuffer();
 
@@ -359,7 +358,7 @@ namespace SRF
             {
                 return 0f;
             }
-            return (float)(gch._height - gch._yOffset);
+            return gch._height - gch._yOffset;
         }
         
         public void LoadAndInitialise()
@@ -1033,10 +1032,10 @@ namespace SRF
 				}
 				
                 Rect asset = new Rect(
-                    ((float)gch._xCoOrd),
-                    ((float)gch._yCoOrd),
-                    ((float)gch._width),
-                    ((float)gch._height)
+                    gch._xCoOrd,
+                    gch._yCoOrd,
+                    gch._width,
+                    gch._height
                 );
 				
 				float texelDensityLocal = 1f / _pFontScaleH;
@@ -1099,7 +1098,7 @@ namespace SRF
             float x = 0;
             float y = 0;
             float xit = x;
-            float gapBetweenTheLinesBaseLine = (float)_pFontLineHeight * scale * lineHeightScale;
+            float gapBetweenTheLinesBaseLine = _pFontLineHeight * scale * lineHeightScale;
 
             //find all the x and y co-ords for each char
             int numSprites = sprites.Count;
@@ -1119,7 +1118,7 @@ namespace SRF
                     x = 0;
                     numberOfLines++;
                     lastWhiteSpacePosition = -1;
-                    y -= gapBetweenTheLinesBaseLine * (float)lastSprite._break;
+                    y -= gapBetweenTheLinesBaseLine * lastSprite._break;
                 }
                 else if (availableWidth > 0.0f && wordwrap && x + sprite._charWidth*scale > availableWidth)
                 {
