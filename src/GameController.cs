@@ -138,7 +138,7 @@ public class GameController : MonoBehaviour
                 {
                     Vehicle.player.distanceTraveled = -normPullback * MAX_PULLBACK_DISTANCE;
                     Vehicle.player.Boost(true, Vehicle.player.topSpeed * normPullback);
-                    timeRemainingStartTime = Time.time + CHECKPOINT_TOPUP_INIT;
+                    timeRemainingStartTime = Time.time + INIT_TIME;
                     stage = EStage.RACING;
                     engineIdleSound.Stop();
                     AudioFacade.Instance.StartMusic("IngameLoop1", 0, true, MUSIC_VOL);
@@ -360,11 +360,11 @@ public class GameController : MonoBehaviour
         Vehicle inFront = dot > 0 ? vehicle1 : vehicle2;
         Vehicle behind = inFront == vehicle1 ? vehicle2 : vehicle1;
 
-        if(behind.isAI && MathHelper.IsInClosedRange(distance, 0.99f/5, (0.99f*2)/5) && (behind.speed_banded - inFront.speed_banded) / distance > 0.5f)
+        if(behind.isAI && MathHelper.IsInClosedRange(distance, Vehicle.COLLISION_RADIUS, 2*Vehicle.COLLISION_RADIUS) && (behind.speed_banded - inFront.speed_banded) / distance > 0.5f)
         {
             behind.ChangeLane_AI(distance*3);
         }
-        else if(distance <= 0.99f/5)
+        else if(distance <= Vehicle.COLLISION_RADIUS)
         {
             Vehicle burningVehicle = vehicle1.burnout > 0 ? vehicle1 : (vehicle2.burnout > 0) ? vehicle2 : null;
             if(burningVehicle)
@@ -395,7 +395,7 @@ public class GameController : MonoBehaviour
                 }
 
                 behind.SetPos(inFront.nodeIndex, inFront.normSegProgress);
-                behind.Move(-0.99f/5 * (switchingLanes ? 1 : 1));
+                behind.Move(-Vehicle.COLLISION_RADIUS * (switchingLanes ? 1 : 1));
                 behind.speed_banded = Mathf.Min(behind.speed_banded, inFront.speed_banded - 0.2f);
                 behind.Impact();
                 behind.lastCollisionTime = Time.time;

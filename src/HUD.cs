@@ -102,14 +102,14 @@ public class HUD : ScreenBase
 
         tacBodyText = ((TextAsset)Resources.Load("TAC")).text;
 
-        backgroundRect.x = Screen.width*0.05f;
-        backgroundRect.y = Screen.width*0.05f;
-        backgroundRect.width = Screen.width - 2*(Screen.width*0.05f);
-        backgroundRect.height = Screen.height - 2*(Screen.width*0.05f);
+        backgroundRect.x = Screen.width*BORDER;
+        backgroundRect.y = Screen.width*BORDER;
+        backgroundRect.width = Screen.width - 2*(Screen.width*BORDER);
+        backgroundRect.height = Screen.height - 2*(Screen.width*BORDER);
 
-        buttonRect.width = Screen.width*0.2f;
+        buttonRect.width = Screen.width*BUTTON_WIDTH_DECIMAL;
         buttonRect.x = (Screen.width - buttonRect.width)*0.5f;
-        buttonRect.height = Screen.height*0.1f;
+        buttonRect.height = Screen.height*BUTTON_HEIGHT_DECIMAL;
         buttonRect.y = Screen.height - Screen.height*0.1f - buttonRect.height;
 
         scrollAreaRect.x = Screen.width*0.1f;
@@ -203,7 +203,7 @@ public class HUD : ScreenBase
             mouseNorm = 1;
         }
         gui_tutorial_pullback_pointer.transform.position = Vector3.down*mouseNorm*Screen.height*0.5f;
-        float mouseAlpha = Mathf.Sin((t%1)*Mathf.PI)*TUTORIAL_TIME;
+        float mouseAlpha = Mathf.Sin((t%1)*Mathf.PI)*1.5f;
         gui_tutorial_pullback_hand.visible = false;
         gui_tutorial_pullback_mouse.alpha = mouseAlpha;
 

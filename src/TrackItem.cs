@@ -2,7 +2,7 @@ using UnityEngine;
 
 public abstract class TrackItem : MonoBehaviour
 {
-    const float MIN_TRACK_ITEM_SEPARATION_SQUARED = 0.75f * 0.75f;
+    const float MIN_TRACK_ITEM_SEPARATION_SQUARED = TrackManager.MIN_TRACK_ITEM_SEPARATION * TrackManager.MIN_TRACK_ITEM_SEPARATION;
 
     [System.NonSerialized]
     public int nodeIndex;

@@ -113,7 +113,7 @@ public class Vehicle : TrackItem
 	{
 		// Pitch settles at half the speed, e.g. speed 1.2 gives pitch 0.6; volume is muted below
 		// 0.01 so a stopped car is silent.
-		engineSound.pitch = Mathf.SmoothDamp(engineSound.pitch, speed * 0.5f, ref enginePitchVel, COLLISION_CHECK_INTERVAL);
+		engineSound.pitch = Mathf.SmoothDamp(engineSound.pitch, speed * 0.5f, ref enginePitchVel, 0.1f);
 		engineSound.volume = engineSound.pitch > 0.01f ? ENGINE_VOL : 0f;
 
 		if(GameController.Instance.stage < EStage.RACING)
@@ -181,7 +181,7 @@ public class Vehicle : TrackItem
 		if(onBurnoutActivate)
 		{
 			if(isHuman)
-			AudioFacade.Instance.PlaySound ("SpeedBoost", null, 0.8f, COLLISION_CHECK_INTERVAL);
+			AudioFacade.Instance.PlaySound ("SpeedBoost", null, 0.8f, 0.1f);
 			
 			foreach(TrailRenderer trail in burnoutTrails)
 				trail.enabled = true;
@@ -237,7 +237,7 @@ public class Vehicle : TrackItem
 		base.Move(distance);
 		
 		// Position on current piece of track
-		transform.position += transform.right * 0.165f * LaneOffsetCurve(normXOffset);
+		transform.position += transform.right * Track.WIDTH * LaneOffsetCurve(normXOffset);
 		// Yaw scales with 10 / laneChangeTime, so quicker changes turn the body further.
 		turn.transform.localEulerAngles = Vector3.up * BodyYawCurve(normXOffset) * 10f / laneChangeTime;
 		
